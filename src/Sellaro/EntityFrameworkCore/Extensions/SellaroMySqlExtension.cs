@@ -11,7 +11,7 @@ namespace Sellaro.EntityFrameworkCore.Extensions;
 
 public class SellaroMySqlExtension : IDbContextOptionsExtension
 {
-    private DbContextOptionsExtensionInfo _info;
+    private DbContextOptionsExtensionInfo? _info;
     private string _hilo_table;
 
     /// <summary>

@@ -1,0 +1,4 @@
+CREATE TABLE IF NOT EXISTS hilo_generator (
+    name VARCHAR(255) NOT NULL PRIMARY KEY,
+    value BIGINT NOT NULL
+);
