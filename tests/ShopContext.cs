@@ -17,14 +17,15 @@ public class ShopContext(DbContextOptions options) : DbContext(options)
     public static readonly string ConnectionString = Environment.GetEnvironmentVariable("HILO_CONNECTION")
         ?? "Server=127.0.0.1;Port=3307;Database=hilo;User=hilo;Password=hilo;Allow User Variables=true";
 
+    private static readonly ServerVersion Version = ServerVersion.AutoDetect(ConnectionString);
+
     public static DbContextOptionsBuilder Builder() => new DbContextOptionsBuilder<ShopContext>()
-        .UseMySql(ConnectionString, ServerVersion.AutoDetect(ConnectionString))
+        .UseMySql(ConnectionString, Version)
         .UseMySqlExtensions();
 
     public static ShopContext Create() => new(Builder().Options);
 
     public DbSet<Order> Orders => Set<Order>();
-    public DbSet<Parcel> Parcels => Set<Parcel>();
     public DbSet<Note> Notes => Set<Note>();
 
     protected override void OnModelCreating(ModelBuilder modelBuilder)
