@@ -42,6 +42,7 @@ public class HiloTests
             context.Database.EnsureDeleted();
             context.Database.EnsureCreated();
             context.Database.ExecuteSqlRaw(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "hilo_generator.sql")));
+            context.Database.ExecuteSqlRaw("CREATE TABLE hilo_custom LIKE hilo_generator");
 
             var orders = Enumerable.Range(0, 11).Select(_ => new Order()).ToList();
             context.Orders.AddRange(orders);
@@ -55,15 +56,26 @@ public class HiloTests
 
         using (var context = ShopContext.Create())
         {
+            // Parcels take blocks of 20, fetched while the context's own transaction is open.
+            using var transaction = context.Database.BeginTransaction();
             var order = new Order();
-            var parcel = new Parcel();
-            context.AddRange(order, parcel, new Note());
+            var parcels = Enumerable.Range(0, 21).Select(_ => new Parcel()).ToList();
+            context.AddRange(order, new Note());
+            context.AddRange(parcels);
             context.SaveChanges();
+            transaction.Commit();
 
             Assert.Equal(12, order.Id);
-            Assert.Equal(1, parcel.Id);
-            Assert.Equal(1, Counter(context, "other"));
+            Assert.Equal(Enumerable.Range(1, 21).Select(i => (long)i), parcels.Select(p => p.Id));
+            Assert.Equal(21, Counter(context, "other"));
             Assert.Equal(new long[] { 1, 2, 3 }, context.Notes.OrderBy(n => n.Id).Select(n => n.Id).ToArray());
+        }
+
+        using (var context = new ShopContext(ShopContext.Builder().UseMySqlExtensions("hilo_custom").Options))
+        {
+            var order = context.Add(new Order()).Entity;
+
+            Assert.Equal(1, order.Id);
         }
     }
 

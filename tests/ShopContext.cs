@@ -31,6 +31,6 @@ public class ShopContext(DbContextOptions options) : DbContext(options)
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {
         modelBuilder.Entity<Order>().Property(o => o.Id).UseHilo();
-        modelBuilder.Entity<Parcel>().Property(p => p.Id).UseHilo("other");
+        modelBuilder.Entity<Parcel>().Property(p => p.Id).UseHilo("other", 20);
     }
 }

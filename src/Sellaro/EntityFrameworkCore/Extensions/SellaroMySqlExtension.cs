@@ -43,6 +43,8 @@ public class SellaroMySqlExtension : IDbContextOptionsExtension
     {
     }
 
+    public string HiloTableName => _hilo_table;
+
     public DbContextOptionsExtensionInfo Info =>
         _info ?? (_info = new SellaroMySqlExtensionInfo(this));
 

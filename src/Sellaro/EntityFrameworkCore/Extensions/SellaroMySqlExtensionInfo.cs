@@ -1,6 +1,6 @@
 /*
- * Describes the extension to EF Core; the fixed hash code and constant true mean every context
- * using it shares one internal service provider, whatever table name is set.
+ * Describes the extension to EF Core; contexts with the same table name share one internal service
+ * provider, and with it the cached hi/lo generators that write to that table.
  */
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using System.Collections.Immutable;
@@ -10,9 +10,10 @@ namespace Sellaro.EntityFrameworkCore.Extensions;
 public class SellaroMySqlExtensionInfo(IDbContextOptionsExtension extension)
     : DbContextOptionsExtensionInfo(extension)
 {
-    public override int GetServiceProviderHashCode() => 321;
+    public override int GetServiceProviderHashCode() => ((SellaroMySqlExtension)Extension).HiloTableName.GetHashCode();
 
-    public override bool ShouldUseSameServiceProvider(DbContextOptionsExtensionInfo other) => true;
+    public override bool ShouldUseSameServiceProvider(DbContextOptionsExtensionInfo other) =>
+        ((SellaroMySqlExtension)other.Extension).HiloTableName == ((SellaroMySqlExtension)Extension).HiloTableName;
 
     public override void PopulateDebugInfo(IDictionary<string, string> debugInfo) => debugInfo["Hilo:Key"] = "1";
 
